@@ -67,6 +67,15 @@ namespace ObnoTec
         [DispId(1), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         void MeasureArrived([MarshalAs(UnmanagedType.Struct)] object Measurement, short DeviceHandle);
     }
+    [ComImport, Guid("28DC9B11-F17F-49C7-9B95-66E8458D3928"), CoClass(typeof(MivelinUsbXClass))]
+    public interface MivelinUsbX : _DUsbX, _DUsbXEvents_Event
+    {
+    }
+    [ComEventInterface(typeof(_DUsbXEvents), typeof(_DUsbXEvents_EventProvider)), ComVisible(false)]
+    public interface _DUsbXEvents_Event
+    {
+        event _DUsbXEvents_MeasureArrivedEventHandler MeasureArrived;
+    }
     /// <summary>
     /// Signature must match MeasureArrived on the event interface exactly, since the sink forwards
     /// its arguments unchanged.
@@ -149,5 +158,6 @@ namespace ObnoTec
         public virtual extern int ResumeStream(short DeviceHandle);
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(0x13)]
         public virtual extern int StopTM(short DeviceHandle);
+        public virtual extern event _DUsbXEvents_MeasureArrivedEventHandler MeasureArrived;
     }
 }
