@@ -28,7 +28,7 @@ public class DriverSessionTests
         Assert.Equal((short)2, count);
         Assert.Equal("ping", read);
         Assert.NotNull(response);
-        Assert.Equal(new[] { "1.5@" + handle }, m_Calls);
+        Assert.Equal(new[] { 1.5 + "@" + handle }, m_Calls);
     }
 
     [Fact]
