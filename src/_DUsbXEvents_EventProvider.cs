@@ -112,6 +112,19 @@ namespace ObnoTec
 
         public void Dispose()
         {
+            lock (this)
+            {
+                // Unadvise every sink still subscribed and release the connection point, so the
+                // driver calls no sink after the provider is gone.
+                if (m_ConnectionPoint != null)
+                {
+                    foreach (_DUsbXEvents_SinkHelper oSink in m_aEventSinkHelpers)
+                        m_ConnectionPoint.Unadvise(oSink.m_dwCookie);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_ConnectionPoint);
+                    m_ConnectionPoint = null;
+                    m_aEventSinkHelpers = null;
+                }
+            }
             System.GC.SuppressFinalize(this);
         }
     }

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using ObnoTec;
 using ObnoTec.Stubs;
 using Xunit;
@@ -52,6 +55,13 @@ public class DriverSessionTests
         m_Stub.Measure(1, 4);
         usb.MeasureArrived -= b;
         m_Stub.Measure(1, 5);
-        Assert.Equal(new[] { "a1", "b1", "b2", "b3", "b4", "b4", "b5" }, m_Calls);
+        // Disposing a provider with a handler still subscribed unadvises its sink.
+        Type type = typeof(_DUsbXEvents_Event).GetCustomAttribute<ComEventInterfaceAttribute>().EventProvider;
+        _DUsbXEvents_Event provider = (_DUsbXEvents_Event)Activator.CreateInstance(type, m_Stub);
+        provider.MeasureArrived += a;
+        try { ((IDisposable)provider).Dispose(); }
+        catch (PlatformNotSupportedException) { } // Marshal.ReleaseComObject needs the Windows COM runtime
+        m_Stub.Measure(1, 6);
+        Assert.Equal(new[] { "a1", "b1", "b2", "b3", "b4", "b4", "b5", "b6" }, m_Calls);
     }
 }
