@@ -4,10 +4,11 @@ using System.Runtime.InteropServices;
 namespace ObnoTec
 {
     /// <summary>
-    /// InterfaceType 2 is a dispatch-only interface, so every call goes through IDispatch by
-    /// DispId; the DispId values, not the method order, must match the driver's type library.
+    /// InterfaceIsIDispatch makes this a dispatch-only interface, so every call goes through
+    /// IDispatch by DispId; the DispId values, not the method order, must match the driver's type
+    /// library.
     /// </summary>
-    [ComImport, InterfaceType((short)2), Guid("28DC9B11-F17F-49C7-9B95-66E8458D3928"), TypeLibType((short)4112)]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("28DC9B11-F17F-49C7-9B95-66E8458D3928"), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable)]
     public interface _DUsbX
     {
         /// <summary>
@@ -61,7 +62,7 @@ namespace ObnoTec
     /// Outgoing event interface the driver calls back on; its Guid must match the one the COM
     /// object exposes as a connection point or no events arrive.
     /// </summary>
-    [ComImport, TypeLibType((short)0x1000), InterfaceType((short)2), Guid("28DC9B12-F17F-49C7-9B95-66E8458D3928")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("28DC9B12-F17F-49C7-9B95-66E8458D3928")]
     public interface _DUsbXEvents
     {
         [DispId(1), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -112,7 +113,7 @@ namespace ObnoTec
     /// ending in a double null terminator; renaming the namespace or interface without updating
     /// this string breaks event wiring.
     /// </summary>
-    [Guid("28DC9B13-F17F-49C7-9B95-66E8458D3928"), ClassInterface(ClassInterfaceType.None), ComSourceInterfaces("ObnoTec._DUsbXEvents\0\0"), TypeLibType((short)34)]
+    [Guid("28DC9B13-F17F-49C7-9B95-66E8458D3928"), ClassInterface(ClassInterfaceType.None), ComSourceInterfaces("ObnoTec._DUsbXEvents\0\0"), TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl)]
     [ComImport]
     public class MivelinUsbXClass : _DUsbX, MivelinUsbX, _DUsbXEvents_Event
     {
