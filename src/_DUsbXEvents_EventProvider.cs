@@ -10,13 +10,10 @@ namespace ObnoTec
         private System.Runtime.InteropServices.ComTypes.IConnectionPoint m_ConnectionPoint;
         private void Init()
         {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint tmp = null;
             // This GUID names the outgoing event interface whose connection point is requested
             // from the container.
-            System.Guid g = new System.Guid(new byte[] {
-                0x12, 0x9B, 0xDC, 0x28, 0x7F, 0xF1, 0xC7, 0x49, 0x9B, 0x95, 0x66, 0xE8, 0x45, 0x8D, 0x39, 0x28 });
-            m_ConnectionPointContainer.FindConnectionPoint(ref g, out tmp);
-            m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)tmp;
+            System.Guid g = typeof(_DUsbXEvents).GUID;
+            m_ConnectionPointContainer.FindConnectionPoint(ref g, out m_ConnectionPoint);
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         public event ObnoTec._DUsbXEvents_MeasureArrivedEventHandler MeasureArrived
@@ -33,13 +30,9 @@ namespace ObnoTec
                     // Instantiate new Sink object
                     _DUsbXEvents_SinkHelper oSink = new _DUsbXEvents_SinkHelper();
 
-                    // Advice and get cookie
-                    // Call native method in UCOMIConnectionPoint interface.:
-                    int cookie = unchecked(0);
-                    m_ConnectionPoint.Advise(oSink, out cookie);
-                    // The cookie identifies this sink to the connection point, and remove passes
-                    // it back to Unadvise.
-                    oSink.m_dwCookie = cookie;
+                    // Advise and get the cookie, which identifies this sink to the connection
+                    // point; remove passes it back to Unadvise.
+                    m_ConnectionPoint.Advise(oSink, out oSink.m_dwCookie);
                     oSink.m_MeasureArrivedDelegate = value;
 
                     // Add the sink to the collection.
@@ -71,7 +64,7 @@ namespace ObnoTec
                                     m_aEventSinkHelpers.RemoveAt(i);
 
                                     // Unadvise the sink.
-                                    // Call native method in UCOMIConnectionPoint interface:
+                                    // Call native method in IConnectionPoint interface:
                                     m_ConnectionPoint.Unadvise(oSink.m_dwCookie);
                                     // If we only had one delegate, then we must be 
                                     // removing the last one; set everything to null, 
